@@ -5,7 +5,6 @@ using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using MIROLIX.Core.Entities;
 using MIROLIX.Flux.Result;
-using Utilities;
 
 namespace MIROLIX.Core.DataAccess
 {

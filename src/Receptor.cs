@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using MIROLIX.Core.Entities;
 using MIROLIX.Flux.Result;
-using Utilities;
 
 namespace MIROLIX.Core.DataAccess
 {

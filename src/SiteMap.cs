@@ -1,7 +1,6 @@
 using MIROLIX.Core.Entities;
 using MIROLIX.Flux;
 using MIROLIX.Flux.Result;
-using MIROLIX.Flux.Windows;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System;
 using System.Data;

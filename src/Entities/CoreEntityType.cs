@@ -1,0 +1,9 @@
+namespace MIROLIX.Core.Entities
+{
+    /// <summary>
+    /// A type of organisation.
+    /// </summary>
+    public class CoreEntityType
+    {
+    }
+}
