@@ -428,9 +428,9 @@ namespace MIROLIX.Core.DataAccess
 
                         try
                         {
-                            // Only idGroup is passed. idRole is accepted but not sent to the
-                            // procedure, so the procedure receives just the group identifier.
-                            DbCommand cmd = wdba.Database.GetStoredProcCommand(spDessasociateOnePermissionForGroup, idGroup);
+                            // Mended: only idGroup was sent, so one permission could not be
+                            // removed. idRole, idGroup now go, in AssociatePermissionForGroup's order.
+                            DbCommand cmd = wdba.Database.GetStoredProcCommand(spDessasociateOnePermissionForGroup, idRole, idGroup);
                             wdba.Database.ExecuteNonQuery(cmd);
 
                             Result = new FluxResult(className);
