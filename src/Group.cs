@@ -428,8 +428,8 @@ namespace MIROLIX.Core.DataAccess
 
                         try
                         {
-                            // Mended: only idGroup was sent, so one permission could not be
-                            // removed. idRole, idGroup now go, in AssociatePermissionForGroup's order.
+                            // idRole and idGroup go, in AssociatePermissionForGroup's order, so only
+                            // that permission of the group is removed.
                             DbCommand cmd = wdba.Database.GetStoredProcCommand(spDessasociateOnePermissionForGroup, idRole, idGroup);
                             wdba.Database.ExecuteNonQuery(cmd);
 
