@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Installs MariaDB (Debian's mariadb-server) when missing, starts it on 127.0.0.1,
-# creates the database and its user, and loads every db/*.sql. Re-runnable.
+# creates the database and its user, and loads every db/*.sql. Re-runnable; with --fresh the
+# database is dropped first, so that every table is made anew.
 set -e
 cd "$(dirname "$0")"
 DB=mirolix_core
@@ -19,6 +20,9 @@ if ! mariadb-admin ping --silent 2>/dev/null; then
         sleep 1
     done
     mariadb-admin ping --silent
+fi
+if [ "$1" = "--fresh" ]; then
+    mariadb -u root -e "DROP DATABASE IF EXISTS $DB"
 fi
 mariadb -u root <<SQL
 CREATE DATABASE IF NOT EXISTS $DB CHARACTER SET utf8mb4;
