@@ -23,8 +23,6 @@ namespace MIROLIX.Core.DataAccess
         private const string spInsertOne = "spcore_Prefix_InsertOne";
         private const string spSelectOne = "spcore_Prefix_SelectOne";
         private const string spUpdateOne = "spcore_Prefix_UpdateOne";
-        // Mended: the name had a stray trailing "a" ("...ChangeIsDisableda"); the procedure is
-        // spcore_Prefix_ChangeIsDisabled.
         private const string spChangeIsDisabled = "spcore_Prefix_ChangeIsDisabled";
 
         #endregion
