@@ -468,10 +468,10 @@ namespace MIROLIX.Core.DataAccess
                         try
                         {
                             wdba.Database.ExecuteNonQuery(dbCommand);
-                            // After the insert, the IdCountry output parameter is read back into
-                            // the entity. If it comes back DBNull, ToString leaves an empty
-                            // string.
-                            entity.IdCountry= wdba.Database.GetParameterValue(dbCommand, "IdCountry").ToString();
+                            // After the insert, the IdCompany output parameter is read back into
+                            // the entity, so the new company's id comes back (mended: it read
+                            // "IdCountry" into IdCountry). DBNull gives an empty string.
+                            entity.IdCompany= wdba.Database.GetParameterValue(dbCommand, "IdCompany").ToString();
 
                             
                             Result = new FluxResult(className);
