@@ -469,8 +469,8 @@ namespace MIROLIX.Core.DataAccess
                         {
                             wdba.Database.ExecuteNonQuery(dbCommand);
                             // After the insert, the IdCompany output parameter is read back into
-                            // the entity, so the new company's id comes back (mended: it read
-                            // "IdCountry" into IdCountry). DBNull gives an empty string.
+                            // the entity. If it comes back DBNull, ToString leaves an empty
+                            // string.
                             entity.IdCompany= wdba.Database.GetParameterValue(dbCommand, "IdCompany").ToString();
 
                             
