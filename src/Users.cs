@@ -68,6 +68,7 @@ namespace MIROLIX.Core.DataAccess
         const string spSelect_UserRole_exists = "sp_ui_tb_core_usersdetail_SelOne"; 
         const string spSelectSearch_usersgroup = "sp_ui_tb_core_usersgroup_search"; 
         const string spInsert_User = "sp_ui_UserAccount_insert"; 
+        const string spInsert_User2 = "sp_ui_UserAccount_insert2";
         const string spUpdate_User = "sp_ui_UserAccount_Update"; 
         const string spUpdate_User2 = "sp_ui_UserAccount_Update2";
         const string spDelete_usersaccount = "sp_ui_AspNetUsers_delete"; 
@@ -892,7 +893,9 @@ namespace MIROLIX.Core.DataAccess
 
                     // Mail and Pass fill the first two parameters. The Id output is read back
                     // after execution.
-                    DbCommand cmd = wdba.Database.GetStoredProcCommand(spPasswordRecovery, Mail, Pass);
+                    // Mended: the Id output slot had no value, so the call always failed; it gets
+                    // DBNull, as in the sibling methods.
+                    DbCommand cmd = wdba.Database.GetStoredProcCommand(spPasswordRecovery, Mail, Pass, System.DBNull.Value);
                     wdba.Database.ExecuteNonQuery(cmd);
                     collection = wdba.Database.GetParameterValue(cmd, "Id").ToString();
 
@@ -913,9 +916,8 @@ namespace MIROLIX.Core.DataAccess
         }
 
         /// <summary>
-        /// Same procedure as update_UserAccount, with code appended as a sixteenth value. Both
-        /// methods can succeed only if the procedure's parameter count equals the number of values
-        /// each one sends.
+        /// The values of update_UserAccount, with code appended as a sixteenth value, sent to a
+        /// procedure of its own (insert2) that takes sixteen parameters.
         /// </summary>
         public string Insert_UserAccount2(string UserName, string Name, string code, string Password, string Mail, string Observation, string Phone)
         {
@@ -927,7 +929,9 @@ namespace MIROLIX.Core.DataAccess
                     // open connection
                     cn.Open();
 
-                    DbCommand cmd = wdba.Database.GetStoredProcCommand(spInsert_User, System.DBNull.Value, Mail, 0, Password, System.DBNull.Value, Phone, 0, 0, System.DBNull.Value, 1, 0, UserName, Name, Observation, System.DBNull.Value, code);
+                    // Mended: this called spInsert_User, whose 15 parameters fit update_UserAccount,
+                    // so it always failed; it has its own procedure, as EditAccount's two forms do.
+                    DbCommand cmd = wdba.Database.GetStoredProcCommand(spInsert_User2, System.DBNull.Value, Mail, 0, Password, System.DBNull.Value, Phone, 0, 0, System.DBNull.Value, 1, 0, UserName, Name, Observation, System.DBNull.Value, code);
                     wdba.Database.ExecuteNonQuery(cmd);
                     collection = wdba.Database.GetParameterValue(cmd, "Id").ToString();
 
