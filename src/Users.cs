@@ -891,10 +891,8 @@ namespace MIROLIX.Core.DataAccess
                     // open connection
                     cn.Open();
 
-                    // Mail and Pass fill the first two parameters. The Id output is read back
-                    // after execution.
-                    // Mended: the Id output slot had no value, so the call always failed; it gets
-                    // DBNull, as in the sibling methods.
+                    // Mail and Pass fill the first two parameters, DBNull the Id output, which is
+                    // read back after execution.
                     DbCommand cmd = wdba.Database.GetStoredProcCommand(spPasswordRecovery, Mail, Pass, System.DBNull.Value);
                     wdba.Database.ExecuteNonQuery(cmd);
                     collection = wdba.Database.GetParameterValue(cmd, "Id").ToString();
@@ -929,8 +927,6 @@ namespace MIROLIX.Core.DataAccess
                     // open connection
                     cn.Open();
 
-                    // Mended: this called spInsert_User, whose 15 parameters fit update_UserAccount,
-                    // so it always failed; it has its own procedure, as EditAccount's two forms do.
                     DbCommand cmd = wdba.Database.GetStoredProcCommand(spInsert_User2, System.DBNull.Value, Mail, 0, Password, System.DBNull.Value, Phone, 0, 0, System.DBNull.Value, 1, 0, UserName, Name, Observation, System.DBNull.Value, code);
                     wdba.Database.ExecuteNonQuery(cmd);
                     collection = wdba.Database.GetParameterValue(cmd, "Id").ToString();
