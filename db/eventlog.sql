@@ -1,6 +1,6 @@
 -- Event log: the table and the procedures of MIROLIX.Core.DataAccess.EventLog.
 -- The class fills each trailing OUT slot with DBNull and never reads it back; they stay NULL.
-CREATE TABLE IF NOT EXISTS core_eventlog (
+CREATE TABLE IF NOT EXISTS tb_core_eventlog (
     IdLog BIGINT AUTO_INCREMENT PRIMARY KEY,
     Id VARCHAR(128) NOT NULL UNIQUE,
     EventlogTypeName VARCHAR(128),
@@ -33,7 +33,7 @@ BEGIN
     IF FIND_IN_SET(pOrderColumn, 'IdLog,Id,EventlogTypeName,ProcessName,ServerName,IdUser,UserName,Source,KeyWords,FirstEvent,LastEvent,TimesNumber,EventHash,dt_created') > 0 THEN
         SET vColumn = pOrderColumn;
     END IF;
-    SET @eventlog_sql = CONCAT('SELECT * FROM core_eventlog WHERE ? IS NULL OR ? = '''' OR ',
+    SET @eventlog_sql = CONCAT('SELECT * FROM tb_core_eventlog WHERE ? IS NULL OR ? = '''' OR ',
         'CONCAT_WS(''|'', EventlogTypeName, ProcessName, ServerName, UserName, Source, KeyWords, Description, EventHash) ',
         'LIKE CONCAT(''%'', ?, ''%'') ORDER BY `', vColumn, '` ',
         IF(LOWER(pOrderDir) = 'desc', 'DESC', 'ASC'), ', IdLog LIMIT ?, ?');
@@ -45,22 +45,22 @@ END //
 
 CREATE OR REPLACE PROCEDURE sp_ui_tb_core_eventlog_selall(OUT pOut INT)
 BEGIN
-    SELECT * FROM core_eventlog ORDER BY IdLog;
+    SELECT * FROM tb_core_eventlog ORDER BY IdLog;
 END //
 
 CREATE OR REPLACE PROCEDURE sp_ui_tb_core_eventlog_id_select(IN pId VARCHAR(128), OUT pOut INT)
 BEGIN
-    SELECT * FROM core_eventlog WHERE Id = pId;
+    SELECT * FROM tb_core_eventlog WHERE Id = pId;
 END //
 
 CREATE OR REPLACE PROCEDURE sp_ui_tb_core_eventlog_idlog_select(IN pIdLog BIGINT, OUT pOut INT)
 BEGIN
-    SELECT * FROM core_eventlog WHERE IdLog = pIdLog;
+    SELECT * FROM tb_core_eventlog WHERE IdLog = pIdLog;
 END //
 
 CREATE OR REPLACE PROCEDURE sp_ui_tb_core_eventlog_eventhash_select(IN pEventHash VARCHAR(256), OUT pOut INT)
 BEGIN
-    SELECT * FROM core_eventlog WHERE EventHash = pEventHash;
+    SELECT * FROM tb_core_eventlog WHERE EventHash = pEventHash;
 END //
 
 -- Id (a new UUID) and IdLog (the new auto-increment) come back through the INOUT parameters.
@@ -72,7 +72,7 @@ CREATE OR REPLACE PROCEDURE sp_ui_tb_core_eventlog_insert(INOUT Id VARCHAR(128),
     IN pEventHash VARCHAR(256), IN pdt_created DATETIME, OUT pOut1 INT, OUT pOut2 INT)
 BEGIN
     SET Id = UUID();
-    INSERT INTO core_eventlog (Id, EventlogTypeName, ProcessName, ServerName, IdUser, UserName,
+    INSERT INTO tb_core_eventlog (Id, EventlogTypeName, ProcessName, ServerName, IdUser, UserName,
         Source, KeyWords, StackTrace, FirstEvent, LastEvent, TimesNumber, Description,
         XmlDescription, EventHash, dt_created)
     VALUES (Id, pEventlogTypeName, pProcessName, pServerName, pIdUser, pUserName, pSource,
@@ -84,7 +84,7 @@ END //
 CREATE OR REPLACE PROCEDURE sp_ui_tb_core_eventlog_lastevent_update(IN pIdLog BIGINT,
     IN pLastEvent DATETIME, OUT pOut INT)
 BEGIN
-    UPDATE core_eventlog SET LastEvent = pLastEvent WHERE IdLog = pIdLog;
+    UPDATE tb_core_eventlog SET LastEvent = pLastEvent WHERE IdLog = pIdLog;
 END //
 
 DELIMITER ;

@@ -56,7 +56,7 @@ namespace MIROLIX.Core.DataAccess.Tests
                 Assert.Null(log.Result.Exception);
                 string id = (string)row["Id"];
                 long idLog = (long)row["IdLog"];
-                Assert.Equal(tag, Db.Scalar("SELECT Source FROM core_eventlog WHERE Id = @p0 AND IdLog = @p1", id, idLog));
+                Assert.Equal(tag, Db.Scalar("SELECT Source FROM tb_core_eventlog WHERE Id = @p0 AND IdLog = @p1", id, idLog));
 
                 DataTable byId = log.Select(id);
                 Assert.Equal(idLog, Convert.ToInt64(byId.Rows.Cast<DataRow>().Single()["IdLog"]));
@@ -70,7 +70,7 @@ namespace MIROLIX.Core.DataAccess.Tests
             }
             finally
             {
-                Db.Execute("DELETE FROM core_eventlog WHERE Source = @p0", tag);
+                Db.Execute("DELETE FROM tb_core_eventlog WHERE Source = @p0", tag);
             }
         }
 
@@ -94,7 +94,7 @@ namespace MIROLIX.Core.DataAccess.Tests
             }
             finally
             {
-                Db.Execute("DELETE FROM core_eventlog WHERE Source IN (@p0, @p1)", tag, "other" + tag.Substring(2));
+                Db.Execute("DELETE FROM tb_core_eventlog WHERE Source IN (@p0, @p1)", tag, "other" + tag.Substring(2));
             }
         }
 
@@ -109,12 +109,12 @@ namespace MIROLIX.Core.DataAccess.Tests
                 DateTime last = new DateTime(2026, 5, 6, 7, 8, 9);
                 log.UpdateLastEvent(idLog, last);
                 Assert.Null(log.Result.Exception);
-                Assert.Equal(last, Db.Scalar("SELECT LastEvent FROM core_eventlog WHERE IdLog = @p0", idLog));
-                Assert.Equal(First, Db.Scalar("SELECT FirstEvent FROM core_eventlog WHERE IdLog = @p0", idLog));
+                Assert.Equal(last, Db.Scalar("SELECT LastEvent FROM tb_core_eventlog WHERE IdLog = @p0", idLog));
+                Assert.Equal(First, Db.Scalar("SELECT FirstEvent FROM tb_core_eventlog WHERE IdLog = @p0", idLog));
             }
             finally
             {
-                Db.Execute("DELETE FROM core_eventlog WHERE Source = @p0", tag);
+                Db.Execute("DELETE FROM tb_core_eventlog WHERE Source = @p0", tag);
             }
         }
 
@@ -127,7 +127,7 @@ namespace MIROLIX.Core.DataAccess.Tests
             EventLog log = new EventLog();
             Assert.Null(log.Insert(row));
             Assert.IsType<ArgumentException>(log.Result.Exception);
-            Assert.Equal(0L, Db.Scalar("SELECT COUNT(*) FROM core_eventlog WHERE Source = @p0", tag));
+            Assert.Equal(0L, Db.Scalar("SELECT COUNT(*) FROM tb_core_eventlog WHERE Source = @p0", tag));
         }
     }
 }
