@@ -11,11 +11,6 @@ namespace MIROLIX.Core.DataAccess.Tests
     {
         private static readonly DateTime Created = new DateTime(2026, 1, 2, 3, 4, 5);
 
-        private static string Tag()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
         private static CoreCompany Insert(Company company, string rut, string name)
         {
             CoreCompany created = company.InsertOne(new CoreCompany { Rut = rut, Name = name, CreatedAt = Created, CreatedAtUtc = Created.AddHours(3) });
@@ -31,7 +26,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         [Fact]
         public void InsertSelectUpdateListDelete()
         {
-            string tag = Tag();
+            string tag = Db.Unique();
             Company company = new Company();
             CoreCompany created = company.InsertOne(new CoreCompany { Rut = "76" + tag, Name = "Co " + tag, Address = "Street 1", CreatedAt = Created, CreatedAtUtc = Created.AddHours(3) });
             Assert.Null(company.Result.Exception);
@@ -68,7 +63,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         [Fact]
         public void SearchByNameOrRutAndSelect2MatchTheText()
         {
-            string tag = Tag();
+            string tag = Db.Unique();
             Company company = new Company();
             CoreCompany alpha = Insert(company, "11" + tag, "Alpha " + tag);
             CoreCompany beta = Insert(company, "22" + tag, "Beta " + tag);
@@ -90,7 +85,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         [Fact]
         public void UsersAreLinkedFoundAndUnlinked()
         {
-            string tag = Tag();
+            string tag = Db.Unique();
             string userId = "u-" + tag, userName = "user" + tag;
             Db.Execute("INSERT INTO AspNetUsers (Id, Email, UserName) VALUES (@p0, @p1, @p2)", userId, userName + "@example.com", userName);
             Company company = new Company();
@@ -134,7 +129,7 @@ namespace MIROLIX.Core.DataAccess.Tests
             Assert.Null(company.SelectOne("no-such-company"));
             Assert.IsType<InvalidOperationException>(company.Result.Exception);
 
-            string tag = Tag();
+            string tag = Db.Unique();
             CoreCompany created = Insert(company, "33" + tag, "Gamma " + tag);
             try
             {

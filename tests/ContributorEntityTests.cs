@@ -10,15 +10,10 @@ namespace MIROLIX.Core.DataAccess.Tests
     {
         private static readonly DateTime Created = new DateTime(2026, 1, 2, 3, 4, 5);
 
-        private static string Tag()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
         [Fact]
         public void ContributorInsertSelectFindUpdateDelete()
         {
-            string tag = Tag();
+            string tag = Db.Unique();
             Contributor contributor = new Contributor();
             CoreContributor created = contributor.InsertOne(new CoreContributor { ContributorCode = "C" + tag, Name = "Contrib " + tag, ResolutionDate = Created, CreatedAt = Created, CreatedAtUtc = Created });
             Assert.Null(contributor.Result.Exception);
@@ -56,7 +51,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         [Fact]
         public void EntityInsertSelectFindUpdateDelete()
         {
-            string tag = Tag();
+            string tag = Db.Unique();
             Entity entity = new Entity();
             CoreEntity created = entity.InsertOne(new CoreEntity
             {

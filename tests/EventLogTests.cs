@@ -41,7 +41,7 @@ namespace MIROLIX.Core.DataAccess.Tests
 
         private static string Tag()
         {
-            return "ev" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            return "ev" + Db.Unique();
         }
 
         [Fact]

@@ -8,21 +8,11 @@ namespace MIROLIX.Core.DataAccess.Tests
 {
     public class GeoTests
     {
-        private static string Unique()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
-        private static bool Has(DataTable table, string column, string value)
-        {
-            return table.Rows.Cast<DataRow>().Any(r => r[column] as string == value);
-        }
-
         [Fact]
         public void CountryInsertFindListEnableUpdateDelete()
         {
             Country country = new Country();
-            string code = Unique();
+            string code = Db.Unique();
             CoreCountry created = country.InsertOne(new CoreCountry { Code = code, Description = "Land " + code, IsEnabled = true });
             Assert.Null(country.Result.Exception);
             string id = created.IdCountry;
@@ -33,16 +23,16 @@ namespace MIROLIX.Core.DataAccess.Tests
             Assert.Equal(code, byId.Code);
             Assert.True(byId.IsEnabled);
             Assert.Equal(id, country.SelectByCode(code).IdCountry);
-            Assert.True(Has(country.SelectAllFormatExcel(), "Code", code));
+            Assert.True(Db.Has(country.SelectAllFormatExcel(), "Code", code));
 
             Assert.True(country.UpdateOne(id, false));
             Assert.False(country.SelectOne(id).IsEnabled);
-            Assert.True(Has(country.SelectAll(), "IdCountry", id));
-            Assert.False(Has(country.SelectAllEnabled(), "IdCountry", id));
+            Assert.True(Db.Has(country.SelectAll(), "IdCountry", id));
+            Assert.False(Db.Has(country.SelectAllEnabled(), "IdCountry", id));
 
             Assert.True(country.UpdateOne(new CoreCountry { IdCountry = id, Code = code, Description = "Renamed", IsEnabled = true }));
             Assert.Equal("Renamed", Db.Scalar("SELECT Description FROM core_country WHERE IdCountry = @p0", id));
-            Assert.True(Has(country.SelectAllEnabled(), "IdCountry", id));
+            Assert.True(Db.Has(country.SelectAllEnabled(), "IdCountry", id));
 
             Assert.True(country.DeleteOne(id));
             Assert.Equal(0L, Db.Scalar("SELECT COUNT(*) FROM core_country WHERE IdCountry = @p0", id));
@@ -52,7 +42,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void RegionInsertFindByCountryAndCodeUpdateDelete()
         {
             Region region = new Region();
-            string code = Unique(), idCountry = "c-" + code;
+            string code = Db.Unique(), idCountry = "c-" + code;
             string id = region.InsertOne(new CoreRegion { IdCountry = idCountry, Code = code, Description = "North" }).IdRegion;
             Assert.Null(region.Result.Exception);
             Assert.Equal("North", Db.Scalar("SELECT Description FROM core_region WHERE IdRegion = @p0", id));
@@ -61,9 +51,9 @@ namespace MIROLIX.Core.DataAccess.Tests
             Assert.Equal(idCountry, read.IdCountry);
             Assert.Equal(code, read.Code);
             Assert.Equal(id, region.SelectByCode(code).IdRegion);
-            Assert.True(Has(region.SelectByCountry(idCountry), "IdRegion", id));
-            Assert.True(Has(region.SelectAll(), "IdRegion", id));
-            Assert.True(Has(region.SelectAllFormatExcel(), "Code", code));
+            Assert.True(Db.Has(region.SelectByCountry(idCountry), "IdRegion", id));
+            Assert.True(Db.Has(region.SelectAll(), "IdRegion", id));
+            Assert.True(Db.Has(region.SelectAllFormatExcel(), "Code", code));
 
             read.Description = "South";
             Assert.True(region.UpdateOne(read));
@@ -77,7 +67,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void ProvinceInsertFindByRegionUpdateDelete()
         {
             Province province = new Province();
-            string code = Unique(), idRegion = "r-" + code;
+            string code = Db.Unique(), idRegion = "r-" + code;
             string id = province.InsertOne(new CoreProvince { IdCountry = "c-" + code, IdRegion = idRegion, Code = code, Description = "Hills" }).IdProvince;
             Assert.Null(province.Result.Exception);
             Assert.Equal("Hills", Db.Scalar("SELECT Description FROM core_province WHERE IdProvince = @p0", id));
@@ -85,9 +75,9 @@ namespace MIROLIX.Core.DataAccess.Tests
             CoreProvince read = province.SelectOne(id);
             Assert.Equal("c-" + code, read.IdCountry);
             Assert.Equal(idRegion, read.IdRegion);
-            Assert.True(Has(province.SelectByRegion(idRegion), "IdProvince", id));
-            Assert.True(Has(province.SelectAll(), "IdProvince", id));
-            Assert.True(Has(province.SelectAllFormatExcel(), "Code", code));
+            Assert.True(Db.Has(province.SelectByRegion(idRegion), "IdProvince", id));
+            Assert.True(Db.Has(province.SelectAll(), "IdProvince", id));
+            Assert.True(Db.Has(province.SelectAllFormatExcel(), "Code", code));
 
             read.Description = "Plains";
             Assert.True(province.UpdateOne(read));
@@ -101,7 +91,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void DistrictInsertFindByRegionAndProvinceUpdateDelete()
         {
             District district = new District();
-            string code = Unique(), idRegion = "r-" + code, idProvince = "p-" + code;
+            string code = Db.Unique(), idRegion = "r-" + code, idProvince = "p-" + code;
             string id = district.InsertOne(new CoreDistrict { IdProvince = idProvince, IdRegion = idRegion, IdCountry = "c-" + code, Code = code, Description = "Centre" }).IdDistrict;
             Assert.Null(district.Result.Exception);
             Assert.Equal("Centre", Db.Scalar("SELECT Description FROM core_district WHERE IdDistrict = @p0", id));
@@ -110,10 +100,10 @@ namespace MIROLIX.Core.DataAccess.Tests
             Assert.Equal(idProvince, read.IdProvince);
             Assert.Equal(idRegion, read.IdRegion);
             Assert.Equal("c-" + code, read.IdCountry);
-            Assert.True(Has(district.SelectByRegion(idRegion), "IdDistrict", id));
-            Assert.True(Has(district.SelectByProvincia(idProvince), "IdDistrict", id));
-            Assert.True(Has(district.SelectAll(), "IdDistrict", id));
-            Assert.True(Has(district.SelectAllFormatExcel(), "Code", code));
+            Assert.True(Db.Has(district.SelectByRegion(idRegion), "IdDistrict", id));
+            Assert.True(Db.Has(district.SelectByProvincia(idProvince), "IdDistrict", id));
+            Assert.True(Db.Has(district.SelectAll(), "IdDistrict", id));
+            Assert.True(Db.Has(district.SelectAllFormatExcel(), "Code", code));
 
             read.Description = "Harbour";
             Assert.True(district.UpdateOne(read));
@@ -126,7 +116,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         [Fact]
         public void UnknownIdOrCodeGivesNullWithTheException()
         {
-            string unknown = "none-" + Unique();
+            string unknown = "none-" + Db.Unique();
             Country country = new Country();
             Assert.Null(country.SelectOne(unknown));
             Assert.IsType<InvalidOperationException>(country.Result.Exception);
@@ -152,7 +142,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void InsertKeepsAGivenIdAndFailsOnADuplicate()
         {
             Country country = new Country();
-            string id = "id-" + Unique();
+            string id = "id-" + Db.Unique();
             try
             {
                 Assert.Equal(id, country.InsertOne(new CoreCountry { IdCountry = id, Description = "First", IsEnabled = true }).IdCountry);

@@ -8,21 +8,11 @@ namespace MIROLIX.Core.DataAccess.Tests
 {
     public class PrefixUserTypeTests
     {
-        private static string Unique()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
-        private static bool Has(DataTable table, string column, string value)
-        {
-            return table.Rows.Cast<DataRow>().Any(r => r[column] as string == value);
-        }
-
         [Fact]
         public void PrefixInsertFindListUpdateDisableDelete()
         {
             Prefix prefix = new Prefix();
-            string name = "Dr-" + Unique();
+            string name = "Dr-" + Db.Unique();
             string id = prefix.InsertOne(new CorePrefix { Name = name, IdUserCreator = "creator", IsDisabled = false }).IdPrefix;
             Assert.Null(prefix.Result.Exception);
             Assert.Equal(name, Db.Scalar("SELECT Name FROM core_prefix WHERE IdPrefix = @p0", id));
@@ -31,7 +21,7 @@ namespace MIROLIX.Core.DataAccess.Tests
             Assert.Equal("creator", read.IdUserCreator);
             Assert.Null(read.IdUserEditor);
             Assert.False(read.IsDisabled);
-            Assert.True(Has(prefix.SelectAll(), "IdPrefix", id));
+            Assert.True(Db.Has(prefix.SelectAll(), "IdPrefix", id));
 
             read.Name = name + "x";
             read.IdUserEditor = "editor";
@@ -52,7 +42,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void UserTypeInsertFindListEnableUpdateDelete()
         {
             UserType userType = new UserType();
-            string name = "Type-" + Unique();
+            string name = "Type-" + Db.Unique();
             string id = userType.InsertOne(new CoreUserType { Name = name, IsEnabled = true }).IdUserType;
             Assert.Null(userType.Result.Exception);
             Assert.Equal(name, Db.Scalar("SELECT Name FROM core_usertype WHERE IdUserType = @p0", id));
@@ -60,16 +50,16 @@ namespace MIROLIX.Core.DataAccess.Tests
             CoreUserType read = userType.SelectOne(id);
             Assert.Equal(name, read.Name);
             Assert.True(read.IsEnabled);
-            Assert.True(Has(userType.SelectAllFormatExcel(), "Name", name));
+            Assert.True(Db.Has(userType.SelectAllFormatExcel(), "Name", name));
 
             Assert.True(userType.UpdateOne(id, false));
             Assert.False(userType.SelectOne(id).IsEnabled);
-            Assert.True(Has(userType.SelectAll(), "IdUserType", id));
-            Assert.False(Has(userType.SelectAllEnabled(), "IdUserType", id));
+            Assert.True(Db.Has(userType.SelectAll(), "IdUserType", id));
+            Assert.False(Db.Has(userType.SelectAllEnabled(), "IdUserType", id));
 
             Assert.True(userType.UpdateOne(new CoreUserType { IdUserType = id, Name = name + "x", IsEnabled = true }));
             Assert.Equal(name + "x", Db.Scalar("SELECT Name FROM core_usertype WHERE IdUserType = @p0", id));
-            Assert.True(Has(userType.SelectAllEnabled(), "IdUserType", id));
+            Assert.True(Db.Has(userType.SelectAllEnabled(), "IdUserType", id));
 
             Assert.True(userType.DeleteOne(id));
             Assert.Equal(0L, Db.Scalar("SELECT COUNT(*) FROM core_usertype WHERE IdUserType = @p0", id));
@@ -78,7 +68,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         [Fact]
         public void EntityTypeSelectAllListsTheTypes()
         {
-            string id = "et-" + Unique();
+            string id = "et-" + Db.Unique();
             Db.Execute("INSERT INTO core_entitytype (IdEntityType, Description) VALUES (@p0, @p1)", id, "Cooperative");
             try
             {
@@ -96,7 +86,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         [Fact]
         public void UnknownIdGivesNullWithTheException()
         {
-            string unknown = "none-" + Unique();
+            string unknown = "none-" + Db.Unique();
             Prefix prefix = new Prefix();
             Assert.Null(prefix.SelectOne(unknown));
             Assert.IsType<InvalidOperationException>(prefix.Result.Exception);
@@ -110,7 +100,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void UserTypeInsertKeepsAGivenIdAndFailsOnADuplicate()
         {
             UserType userType = new UserType();
-            string id = "id-" + Unique();
+            string id = "id-" + Db.Unique();
             try
             {
                 Assert.Equal(id, userType.InsertOne(new CoreUserType { IdUserType = id, Name = "First", IsEnabled = true }).IdUserType);

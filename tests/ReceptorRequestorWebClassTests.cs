@@ -8,11 +8,6 @@ namespace MIROLIX.Core.DataAccess.Tests
 {
     public class ReceptorRequestorWebClassTests
     {
-        private static string Tag()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 10);
-        }
-
         private static string[] Ids(DataTable table)
         {
             return table.Rows.Cast<DataRow>().Select(r => (string)r["Id"]).ToArray();
@@ -24,7 +19,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         [InlineData("core_requestor")]
         public void FilteredByTextAndCompanyAndSelectedById(string table)
         {
-            string tag = Tag();
+            string tag = Db.Unique();
             string companyA = "A-" + tag, companyB = "B-" + tag;
             string insert = "INSERT INTO " + table + " (Id, IdCompany, Rut, Name) VALUES (@p0, @p1, @p2, @p3)";
             Db.Execute(insert, "1-" + tag, companyA, "11" + tag, "Acme " + tag);
@@ -70,7 +65,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         [Fact]
         public void WebClassInsertSelectUpdateListDelete()
         {
-            string tag = Tag();
+            string tag = Db.Unique();
             WebClass webClass = new WebClass();
             DateTime created = new DateTime(2026, 1, 2, 3, 4, 5);
             CoreWebClass inserted = webClass.InsertOne(new CoreWebClass { WebClass = "wc-" + tag, Name = "Class " + tag, CreatedRecord = created, UserRecord = "u1" });

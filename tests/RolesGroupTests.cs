@@ -9,7 +9,7 @@ namespace MIROLIX.Core.DataAccess.Tests
     {
         private static string Unique(string prefix)
         {
-            return prefix + "-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            return prefix + "-" + Db.Unique();
         }
 
         private static bool Has(DataTable table, string id, string name)

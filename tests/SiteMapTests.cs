@@ -27,7 +27,7 @@ namespace MIROLIX.Core.DataAccess.Tests
 
         private static string Tag()
         {
-            return "sm" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            return "sm" + Db.Unique();
         }
 
         [Fact]

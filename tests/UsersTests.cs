@@ -8,13 +8,6 @@ namespace MIROLIX.Core.DataAccess.Tests
 {
     public class UsersTests
     {
-        private static string Unique() { return Guid.NewGuid().ToString("N").Substring(0, 12); }
-
-        private static bool Has(DataTable table, string column, object value)
-        {
-            return table.Rows.Cast<DataRow>().Any(r => Equals(r[column], value));
-        }
-
         private static CoreUsersData NewUser(string u)
         {
             return new CoreUsersData { MailAddress = u + "@mail.cl", PhoneNumber = "+56 1", Rut = "11-" + u, Name = "Ana",
@@ -34,7 +27,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void ProfileInsertedReadUpdatedDisabledAndDeleted()
         {
             Users users = new Users();
-            string u = Unique();
+            string u = Db.Unique();
             CoreUsersData user = users.InserOne(NewUser(u), "secret-" + u);
             Assert.Null(users.Result.Exception);
             try
@@ -74,10 +67,10 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void FailuresGiveNullOrFalseWithTheException()
         {
             Users users = new Users();
-            Assert.Null(users.SelectOneEntity("no-such-user-" + Unique()));
+            Assert.Null(users.SelectOneEntity("no-such-user-" + Db.Unique()));
             Assert.IsType<InvalidOperationException>(users.Result.Exception);
 
-            string u = Unique();
+            string u = Db.Unique();
             CoreUsersData user = users.InserOne(NewUser(u), "pw");
             try
             {
@@ -99,7 +92,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void ListsAndLookupsFindTheUser()
         {
             Users users = new Users();
-            string u = Unique(), company = "company-" + u;
+            string u = Db.Unique(), company = "company-" + u;
             CoreUsersData active = users.InserOne(NewUser(u), "pw");
             CoreUsersData disabled = NewUser("x" + u);
             disabled.IsEnabled = false;
@@ -107,11 +100,11 @@ namespace MIROLIX.Core.DataAccess.Tests
             Db.Execute("INSERT INTO core_company_user (IdCompany, IdUser) VALUES (@p0, @p1)", company, active.IdUser);
             try
             {
-                Assert.True(Has(users.SelectTodos(), "Id", active.IdUser));
-                Assert.True(Has(users.SelectAllFormatExcel(), "UserName", u + "@mail.cl"));
+                Assert.True(Db.Has(users.SelectTodos(), "Id", active.IdUser));
+                Assert.True(Db.Has(users.SelectAllFormatExcel(), "UserName", u + "@mail.cl"));
                 DataTable enabled = users.SelectAllActive();
-                Assert.True(Has(enabled, "Id", active.IdUser));
-                Assert.False(Has(enabled, "Id", disabled.IdUser));
+                Assert.True(Db.Has(enabled, "Id", active.IdUser));
+                Assert.False(Db.Has(enabled, "Id", disabled.IdUser));
                 Assert.Equal(active.IdUser, users.SelectByUserType("type-" + u).Rows.Cast<DataRow>().Single()["Id"]);
                 Assert.Equal(active.IdUser, users.SelectByEmail(u + "@mail.cl").Rows.Cast<DataRow>().Single()["Id"]);
                 Assert.Equal(active.IdUser, users.SelectByUserName(u + "@mail.cl").Rows.Cast<DataRow>().Single()["Id"]);
@@ -134,7 +127,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void AccountsInsertedByEachFormEditedAndPasswordRecovered()
         {
             Users users = new Users();
-            string u = Unique();
+            string u = Db.Unique();
             string first = users.update_UserAccount("first-" + u, "Ana", "pw1", u + "@one.cl", "note 1", "+56 3");
             Assert.Null(users.Result.Exception);
             string second = users.Insert_UserAccount2("second-" + u, "Bea", "CODE-" + u, "pw2", u + "@two.cl", "note 2", "+56 4");
@@ -176,7 +169,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void UserPutInAGroupWithItsRolesAndTakenOut()
         {
             Users users = new Users();
-            string u = Unique(), group = "group-" + u, company = "company-" + u, roleA = "roleA-" + u, roleB = "roleB-" + u;
+            string u = Db.Unique(), group = "group-" + u, company = "company-" + u, roleA = "roleA-" + u, roleB = "roleB-" + u;
             CoreUsersData user = users.InserOne(NewUser(u), "pw");
             Db.Execute("INSERT INTO core_group (Id, Name, CreatedAt) VALUES (@p0, @p1, NOW())", group, "Group " + u);
             foreach (string role in new[] { roleA, roleB })
@@ -196,7 +189,7 @@ namespace MIROLIX.Core.DataAccess.Tests
                 Assert.Null(users.Result.Exception);
 
                 Assert.Equal(2, users.SelectUserPermission(user.IdUser).Rows.Count);
-                Assert.True(Has(users.SelectUserPermissionByUserName(u + "@mail.cl"), "RoleName", "Name " + roleB));
+                Assert.True(Db.Has(users.SelectUserPermissionByUserName(u + "@mail.cl"), "RoleName", "Name " + roleB));
                 DataRow membership = users.SelectUserGroupByUserId(user.IdUser).Rows.Cast<DataRow>().Single();
                 Assert.Equal("Group " + u, membership["GroupName"]);
                 Assert.Equal(new DateTime(2026, 3, 4, 5, 6, 7), membership["CreatedAt"]);
@@ -235,14 +228,14 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void EnvironmentLinkedAndUnlinked()
         {
             Users users = new Users();
-            string u = Unique(), user = "user-" + u, active = "env-" + u, inactive = "off-" + u;
+            string u = Db.Unique(), user = "user-" + u, active = "env-" + u, inactive = "off-" + u;
             Db.Execute("INSERT INTO core_environment (Id, IdCompany, Name, IsActive) VALUES (@p0, @p1, @p2, 1), (@p3, @p1, @p4, 0)",
                 active, "company-" + u, "Production " + u, inactive, "Old " + u);
             try
             {
                 DataTable all = users.SelectEnvironmentsForUser();
-                Assert.True(Has(all, "Id", active));
-                Assert.False(Has(all, "Id", inactive));
+                Assert.True(Db.Has(all, "Id", active));
+                Assert.False(Db.Has(all, "Id", inactive));
 
                 users.Insert_UserEnvironment(user, active);
                 Assert.Null(users.Result.Exception);
@@ -266,7 +259,7 @@ namespace MIROLIX.Core.DataAccess.Tests
         public void LogLinesInsertedReadAndPaged()
         {
             Users users = new Users();
-            string u = Unique();
+            string u = Db.Unique();
             string[] ids = new string[3];
             try
             {
@@ -283,7 +276,7 @@ namespace MIROLIX.Core.DataAccess.Tests
                 Assert.Equal("Users", line["ControllerName"]);
                 Assert.Equal(new DateTime(2026, 5, 2), line["AccessDate"]);
                 Assert.Equal("hash-1", line["LogHash"]);
-                Assert.True(Has(users.SelectAllUserLog(), "Id", long.Parse(ids[2])));
+                Assert.True(Db.Has(users.SelectAllUserLog(), "Id", long.Parse(ids[2])));
 
                 // Column 0 is Id, column 1 AccessDate (which falls as the Id rises).
                 DataTable page = users.SelectAllUserLog_Paginado(1, 0, 2, "desc", "0", "key-" + u);
