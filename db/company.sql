@@ -50,10 +50,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE spcore_Company_SelectdtOne(IN pIdTenant VARCHAR(128))
 BEGIN
-    SELECT IdCompany, Rut, Name, Sucursal, Address, IdDistrict, IdProvince, IdRegion, IdCountry,
-        Phone, NameContact, PhoneContact, CelContact, Acteco, Logo, CreatedAt, CreatedAtUtc,
-        UpdatedAt, UpdatedAtUtc
-    FROM core_company WHERE IdCompany = pIdTenant;
+    CALL spcore_Company_SelectOne(pIdTenant);
 END //
 
 CREATE OR REPLACE PROCEDURE spcore_Company_SelectByUser(IN pIdUser VARCHAR(128))

@@ -6,7 +6,7 @@ DELIMITER //
 
 CREATE OR REPLACE PROCEDURE spcore_AspNetRoles_SelectAllFormatExcel()
 BEGIN
-    SELECT Id, Name FROM AspNetRoles ORDER BY Name, Id;
+    CALL spcore_AspNetRoles_SelectAll();
 END //
 
 CREATE OR REPLACE PROCEDURE spcore_AspNetRoles_SelectAll()
@@ -45,7 +45,7 @@ END //
 
 CREATE OR REPLACE PROCEDURE spcore_Group_SelectAllFormatExcel()
 BEGIN
-    SELECT Id, Name, CreatedAt, UpdatedAt FROM core_group ORDER BY Name, Id;
+    CALL spcore_Group_SelectAll();
 END //
 
 CREATE OR REPLACE PROCEDURE spcore_Group_SelectAll()
