@@ -68,9 +68,15 @@ namespace MIROLIX.Core.DataAccess
 
                         dt = new DataTable();
                         // Load reads until the reader is exhausted. The Close that follows
-                        // releases the reader's connection. If Load throws, Close is skipped.
-                        dt.Load(reader);
-                        reader.Close();
+                        // releases the reader's connection, also when Load throws.
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         // Success is recorded only after every row has loaded, so a Result that
                         // says success always comes with a filled table.
                         Result = new FluxResult(className);
@@ -121,8 +127,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -175,8 +187,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -229,8 +247,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

@@ -111,10 +111,15 @@ namespace MIROLIX.Core.DataAccess
                         // DataTable.Load reads every row into memory, so the result holds only the
                         // page the procedure returned.
                         dt = new DataTable();
-                        dt.Load(dr);
-                        // Close is reached only when Load succeeds. If Load throws, the reader is
-                        // not closed on that path.
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            // Close runs whether or not Load succeeds.
+                            dr.Close();
+                        }
 
                         // Success is recorded only after the rows are fully loaded, so a partial
                         // load never reports success.
@@ -170,8 +175,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult("EventLog");
                     }
@@ -225,8 +236,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult("EventLog");
                     }
@@ -279,8 +296,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult("EventLog");
                     }
@@ -334,8 +357,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult("EventLog");
                     }

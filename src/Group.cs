@@ -75,8 +75,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -125,8 +131,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -176,8 +188,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -234,8 +252,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }

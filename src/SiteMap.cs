@@ -81,8 +81,14 @@ namespace MIROLIX.Core.DataAccess
                         // Load consumes the whole reader before Close. The table is filled only
                         // after all rows have been read, and success is recorded only after that.
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -131,8 +137,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -180,8 +192,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -229,8 +247,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -279,8 +303,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult("SiteMap.DataAccess");
                     }
                     catch (Exception ex)

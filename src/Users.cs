@@ -154,12 +154,16 @@ namespace MIROLIX.Core.DataAccess
                         collection = new DataTable();
                         // Load reads every row and every result-set column before the reader is
                         // closed. An empty result gives an empty table with the columns, not null.
-                        collection.Load(dr);
-
-                        // Closing the reader releases the connection Enterprise Library opened for
-                        // the command. If this line is skipped, that connection stays held until
-                        // garbage collection.
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            // Closing the reader releases the connection Enterprise Library opened
+                            // for the command, whether or not Load succeeded.
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -217,9 +221,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -331,9 +340,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -389,9 +403,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -447,9 +466,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -505,9 +529,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -563,9 +592,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -621,9 +655,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1400,9 +1439,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1456,9 +1500,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1512,9 +1561,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1569,9 +1623,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1626,9 +1685,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1683,9 +1747,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1740,9 +1809,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1767,7 +1841,7 @@ namespace MIROLIX.Core.DataAccess
 
         /// <summary>
         /// Uses the ExecuteReader overload that takes the procedure name and values directly, so no
-        /// command object is kept. The reader is not closed here after Load.
+        /// command object is kept. The reader is closed after Load, whether or not Load succeeds.
         /// </summary>
         public DataTable SelectByUserType(string IdUserType)
         {
@@ -1786,7 +1860,14 @@ namespace MIROLIX.Core.DataAccess
                         dr = wdba.Database.ExecuteReader(spSelByUserType, IdUserType);
 
                         collection = new DataTable();
-                        collection.Load(dr);
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1839,9 +1920,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -1895,9 +1981,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -2002,9 +2093,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -2060,9 +2156,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }                        
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -2116,9 +2217,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // serializo los datos
                         collection = new DataTable();
-                        collection.Load(dr);
-
-                        dr.Close();
+                        try
+                        {
+                            collection.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
