@@ -83,10 +83,15 @@ namespace MIROLIX.Core.DataAccess
                         }
                         resultSet = new DataTable();
                         // Load reads every row into memory, and the reader is then closed
-                        // explicitly. If Load throws, the outer catch runs and the reader is not
-                        // closed.
-                        resultSet.Load(datos);
-                        datos.Close();
+                        // explicitly, also when Load throws and the outer catch runs.
+                        try
+                        {
+                            resultSet.Load(datos);
+                        }
+                        finally
+                        {
+                            datos.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -127,8 +132,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         resultSet = new DataTable();
-                        resultSet.Load(datos);
-                        datos.Close();
+                        try
+                        {
+                            resultSet.Load(datos);
+                        }
+                        finally
+                        {
+                            datos.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -248,8 +259,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         resultSet = new DataTable();
-                        resultSet.Load(datos);
-                        datos.Close();
+                        try
+                        {
+                            resultSet.Load(datos);
+                        }
+                        finally
+                        {
+                            datos.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

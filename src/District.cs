@@ -59,8 +59,8 @@ namespace MIROLIX.Core.DataAccess
                         try
                         {
                             command = wdba.Database.GetStoredProcCommand(spSelectAllFormatExcel);
-                            // The reader is created outside any using block; if Load throws, it is
-                            // never closed here and the outer catch only records the error.
+                            // The reader is created outside any using block; it is closed after Load,
+                            // also when Load throws and the outer catch records the error.
                             dataReader = wdba.Database.ExecuteReader(command);
                         }
                         catch (Exception exc)
@@ -71,8 +71,14 @@ namespace MIROLIX.Core.DataAccess
                         // Load pulls every row into memory, so the table holds the whole result
                         // set before the method returns.
                         data = new System.Data.DataTable();
-                        data.Load(dataReader);
-                        dataReader.Close();
+                        try
+                        {
+                            data.Load(dataReader);
+                        }
+                        finally
+                        {
+                            dataReader.Close();
+                        }
                         // A success Result is written only after the reader is closed, so a
                         // failing close still reports an error.
                         Result = new FluxResult(className);
@@ -116,8 +122,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         data = new System.Data.DataTable();
-                        data.Load(dataReader);
-                        dataReader.Close();
+                        try
+                        {
+                            data.Load(dataReader);
+                        }
+                        finally
+                        {
+                            dataReader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -198,8 +210,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         data = new System.Data.DataTable();
-                        data.Load(dataReader);
-                        dataReader.Close();
+                        try
+                        {
+                            data.Load(dataReader);
+                        }
+                        finally
+                        {
+                            dataReader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -244,8 +262,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         data = new System.Data.DataTable();
-                        data.Load(dataReader);
-                        dataReader.Close();
+                        try
+                        {
+                            data.Load(dataReader);
+                        }
+                        finally
+                        {
+                            dataReader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

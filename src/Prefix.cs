@@ -91,8 +91,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new System.Data.DataTable();
-                        dt.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            dt.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }

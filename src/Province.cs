@@ -78,8 +78,14 @@ namespace MIROLIX.Core.DataAccess
                         oDataTable = new DataTable();
                         // Load reads the whole result set into memory. The table is complete
                         // before the reader is closed.
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         // Success is recorded only after the table is fully loaded.
                         Result = new FluxResult(className);
                     }
@@ -125,8 +131,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         oDataTable = new DataTable();
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -207,8 +219,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         oDataTable = new DataTable();
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

@@ -73,8 +73,14 @@ namespace MIROLIX.Core.DataAccess
                         }
                         oDataTable = new DataTable();
                         // The full result set is loaded before the reader is closed.
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         // Success is recorded only after the load succeeds.
                         Result = new FluxResult(className);
                     }
@@ -119,8 +125,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         oDataTable = new DataTable();
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -164,8 +176,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         oDataTable = new DataTable();
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

@@ -83,8 +83,14 @@ namespace MIROLIX.Core.DataAccess
                         dataTable = new DataTable();
                         // Load consumes the whole reader, so an empty result set gives a table
                         // with columns and no rows, not null.
-                        dataTable.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dataTable.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
 
                         // Success is recorded only after the rows are loaded, so a failure during
                         // Load leaves the error in Result.
@@ -143,8 +149,14 @@ namespace MIROLIX.Core.DataAccess
 
                         dataTable = new DataTable();
                         // With no user types the table is empty but not null.
-                        dataTable.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dataTable.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
@@ -248,8 +260,14 @@ namespace MIROLIX.Core.DataAccess
 
                         dataTable = new DataTable();
                         // No enabled user types gives an empty table, not null.
-                        dataTable.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dataTable.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
