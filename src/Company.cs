@@ -76,8 +76,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -126,8 +132,14 @@ namespace MIROLIX.Core.DataAccess
                         }
 
                         dt = new DataTable();
-                        dt.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -198,9 +210,8 @@ namespace MIROLIX.Core.DataAccess
         }
 
         /// <summary>
-        /// Uses the overload that takes the procedure name and values directly. The reader isn't
-        /// closed explicitly: Load reads it to the end, but its connection is released only when
-        /// the reader is collected.
+        /// Uses the overload that takes the procedure name and values directly. The reader is
+        /// closed after Load, whether or not Load succeeds, which releases its connection.
         /// </summary>
         public DataTable SelectByUserDataTable(string UserId)
         {
@@ -214,7 +225,14 @@ namespace MIROLIX.Core.DataAccess
                         connection.Open();
                         IDataReader reader = wdba.Database.ExecuteReader(spSelectByUser, UserId);
                         dt = new DataTable();
-                        dt.Load(reader);
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -253,7 +271,14 @@ namespace MIROLIX.Core.DataAccess
                         IDataReader reader = wdba.Database.ExecuteReader(spSelectByNameOrRut, NameRut);
 
                         dt = new DataTable();
-                        dt.Load(reader);
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -291,7 +316,14 @@ namespace MIROLIX.Core.DataAccess
                         IDataReader reader = wdba.Database.ExecuteReader(spGetSelect2, term);
 
                         dt = new DataTable();
-                        dt.Load(reader);
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -330,7 +362,14 @@ namespace MIROLIX.Core.DataAccess
                         IDataReader reader = wdba.Database.ExecuteReader(spSlectdtOne, idTenant);
 
                         dt = new DataTable();
-                        dt.Load(reader);
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -363,7 +402,14 @@ namespace MIROLIX.Core.DataAccess
                         connection.Open();
                         IDataReader reader = wdba.Database.ExecuteReader(spSelectByUserName, UserName);
                         dt = new DataTable();
-                        dt.Load(reader);
+                        try
+                        {
+                            dt.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

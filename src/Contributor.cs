@@ -77,11 +77,16 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         resultSet = new DataTable();
-                        // Load reads every row into memory. Close then releases the reader, but
-                        // only on success: if Load throws, the outer catch returns null with the
-                        // reader still open.
-                        resultSet.Load(datos);
-                        datos.Close();
+                        // Load reads every row into memory. Close then releases the reader, also
+                        // when Load throws and the outer catch returns null.
+                        try
+                        {
+                            resultSet.Load(datos);
+                        }
+                        finally
+                        {
+                            datos.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -128,8 +133,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         resultSet = new DataTable();
-                        resultSet.Load(datos);
-                        datos.Close();
+                        try
+                        {
+                            resultSet.Load(datos);
+                        }
+                        finally
+                        {
+                            datos.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -176,8 +187,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         resultSet = new DataTable();
-                        resultSet.Load(datos);
-                        datos.Close();
+                        try
+                        {
+                            resultSet.Load(datos);
+                        }
+                        finally
+                        {
+                            datos.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -222,8 +239,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         resultSet = new DataTable();
-                        resultSet.Load(datos);
-                        datos.Close();
+                        try
+                        {
+                            resultSet.Load(datos);
+                        }
+                        finally
+                        {
+                            datos.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

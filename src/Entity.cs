@@ -59,8 +59,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         data = new System.Data.DataTable();
-                        data.Load(dataReader);
-                        dataReader.Close();
+                        try
+                        {
+                            data.Load(dataReader);
+                        }
+                        finally
+                        {
+                            dataReader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -141,8 +147,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         data = new System.Data.DataTable();
-                        data.Load(dataReader);
-                        dataReader.Close();
+                        try
+                        {
+                            data.Load(dataReader);
+                        }
+                        finally
+                        {
+                            dataReader.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

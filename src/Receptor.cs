@@ -56,8 +56,14 @@ namespace MIROLIX.Core.DataAccess
                         oDataTable = new DataTable();
                         // Loads every row before closing the reader. No rows gives an empty table
                         // with a success Result.
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         // Recorded only after a complete load. Each failure path returns null with
                         // the exception in Result.
                         Result = new FluxResult(className);
@@ -105,8 +111,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         oDataTable = new DataTable();
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

@@ -58,8 +58,14 @@ namespace MIROLIX.Core.DataAccess
                         oDataTable = new DataTable();
                         // The whole result set is loaded before the reader closes. An empty result
                         // gives an empty table, not null.
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         // Success is recorded only once loading has finished. Every earlier
                         // failure returns null with an error Result.
                         Result = new FluxResult(className);
@@ -107,8 +113,14 @@ namespace MIROLIX.Core.DataAccess
                             return null;
                         }
                         oDataTable = new DataTable();
-                        oDataTable.Load(dr);
-                        dr.Close();
+                        try
+                        {
+                            oDataTable.Load(dr);
+                        }
+                        finally
+                        {
+                            dr.Close();
+                        }
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)

@@ -60,8 +60,14 @@ namespace MIROLIX.Core.DataAccess
 
                         dataTable = new DataTable();
                         // An empty result gives a table with no rows; null means a failure.
-                        dataTable.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dataTable.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }

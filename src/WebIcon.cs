@@ -60,8 +60,14 @@ namespace MIROLIX.Core.DataAccess
 
                         dataTable = new DataTable();
                         // An empty result gives an empty table; null is returned only on failure.
-                        dataTable.Load(reader);
-                        reader.Close();
+                        try
+                        {
+                            dataTable.Load(reader);
+                        }
+                        finally
+                        {
+                            reader.Close();
+                        }
 
                         Result = new FluxResult(className);
                     }
