@@ -140,7 +140,8 @@ BEGIN
         pUserNameOtherSystem, pImageProfile);
 END //
 
--- The password is not among the values: it stays as it was.
+-- The password is not among the values: it stays as it was. The confirmation, stamp and lockout
+-- slots always come as fixed values from the profile form and are ignored, so an edit keeps them.
 CREATE OR REPLACE PROCEDURE spcore_AspNetUsers_UpdateOne(IN pId VARCHAR(128), IN pEmail VARCHAR(256),
     IN pEmailConfirmed TINYINT(1), IN pSecurityStamp VARCHAR(256),
     IN pPhoneNumber VARCHAR(64), IN pPhoneNumberConfirmed TINYINT(1), IN pTwoFactorEnabled TINYINT(1),
@@ -152,10 +153,7 @@ CREATE OR REPLACE PROCEDURE spcore_AspNetUsers_UpdateOne(IN pId VARCHAR(128), IN
     IN pIdUserType VARCHAR(128), IN pIdUserCreator VARCHAR(128), IN pIsEnabled TINYINT(1),
     IN pUserNameOtherSystem VARCHAR(256), IN pImageProfile TEXT)
 BEGIN
-    UPDATE AspNetUsers SET Email = pEmail, EmailConfirmed = pEmailConfirmed, SecurityStamp = pSecurityStamp,
-        PhoneNumber = pPhoneNumber, PhoneNumberConfirmed = pPhoneNumberConfirmed,
-        TwoFactorEnabled = pTwoFactorEnabled, LockoutEndDateUtc = pLockoutEndDateUtc,
-        LockoutEnabled = pLockoutEnabled, AccessFailedCount = pAccessFailedCount, UserName = pUserName
+    UPDATE AspNetUsers SET Email = pEmail, PhoneNumber = pPhoneNumber, UserName = pUserName
     WHERE Id = pId;
     UPDATE core_usersdata SET Rut = pRut, IdPrefix = pIdPrefix, Name = pName, MidleName = pMidleName,
         LastName = pLastName, IdCountry = pIdCountry, IdRegion = pIdRegion, IdProvince = pIdProvince,

@@ -46,7 +46,10 @@ namespace MIROLIX.Core.DataAccess.Tests
 
                 read.Name = "Beatriz";
                 read.PhoneNumber = "+56 2";
+                Db.Execute("UPDATE AspNetUsers SET EmailConfirmed = 1, SecurityStamp = 'stamp' WHERE Id = @p0", user.IdUser);
                 Assert.True(users.UpdateOne(read));
+                Assert.Equal("stamp", Db.Scalar("SELECT SecurityStamp FROM AspNetUsers WHERE Id = @p0", user.IdUser));
+                Assert.Equal(true, Db.Scalar("SELECT EmailConfirmed FROM AspNetUsers WHERE Id = @p0", user.IdUser));
                 read = users.SelectOneEntity(user.IdUser);
                 Assert.Equal("Beatriz", read.Name);
                 Assert.Equal("+56 2", read.PhoneNumber);
