@@ -26,7 +26,7 @@ namespace MIROLIX.Core.DataAccess
         private const string spSelectAllFormatExcel = "spcore_Company_SelectAllFormatExcel";
         private const string spSelectByNameOrRut = "spcore_Company_SelectByNameOrRut";
         private const string spGetSelect2= "spcore_Company_GetSelect2";
-        private const string spSlectdtOne = "spcore_Company_SelectdtOne";
+        private const string spSelectdtOne = "spcore_Company_SelectdtOne";
         private const string spUserCompany_DeleteByCompany = "spcore_UserCompany_DeleteByCompany";
         private const string spUserCompany_DeleteOne = "spcore_UserCompany_DeleteOne";
         private const string spUserCompany_InsertOne = "spcore_UserCompany_InsertOne";
@@ -359,7 +359,7 @@ namespace MIROLIX.Core.DataAccess
                     try
                     {
                         connection.Open();
-                        IDataReader reader = wdba.Database.ExecuteReader(spSlectdtOne, idTenant);
+                        IDataReader reader = wdba.Database.ExecuteReader(spSelectdtOne, idTenant);
 
                         dt = new DataTable();
                         try

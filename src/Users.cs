@@ -32,7 +32,7 @@ namespace MIROLIX.Core.DataAccess
         const string spUpdateOne = "spcore_AspNetUsers_UpdateOne";
         const string spSelectOne = "spcore_UsersData_SelectOne";
         const string spSelectByEmail = "spcore_AspNetUsers_SelectByEmail";
-        const string spSelectByUserIdtoCreatetoDocument = "spcore_CoreUsersData_SelectByUserIdToCreateDocument";
+        const string spSelectByUserIdToCreateDocument = "spcore_CoreUsersData_SelectByUserIdToCreateDocument";
         const string spSelect_PermissionByUser = "spcore_PermissionByUser";
         const string spSelect_PermissionByUserName = "spcore_PermissionByUserName";
         const string spSelectByCompany = "spcore_AspNetUsers_SelectByCompany";
@@ -54,7 +54,7 @@ namespace MIROLIX.Core.DataAccess
         const string spDelete_UsersGroupByUserAndGroup = "spcore_UsersGroup_DeleteByUserAndGroup";
         const string spSelect_UsersGroup_SearchByUser = "spcore_UsersGroup_SearchByUser";
 
-        const string sptUserLogSelectOne = "spcore_UserLog_SelectOne";
+        const string spUserLogSelectOne = "spcore_UserLog_SelectOne";
         const string spUserLogSelectAllPaginate = "spcore_UserLog_SelectAllPaginate";
         const string spUserLogInsertOne = "spcore_UserLog_InsertOne";
 
@@ -390,7 +390,7 @@ namespace MIROLIX.Core.DataAccess
                         DbCommand cmd;
                         IDataReader dr;
 
-                        cmd = wdba.Database.GetStoredProcCommand(spSelectByUserIdtoCreatetoDocument, IdUser);
+                        cmd = wdba.Database.GetStoredProcCommand(spSelectByUserIdToCreateDocument, IdUser);
                         try
                         {
                             dr = wdba.Database.ExecuteReader(cmd);
@@ -2203,7 +2203,7 @@ namespace MIROLIX.Core.DataAccess
                         DbCommand cmd;
                         IDataReader dr;
 
-                        cmd = wdba.Database.GetStoredProcCommand(sptUserLogSelectOne, Id);
+                        cmd = wdba.Database.GetStoredProcCommand(spUserLogSelectOne, Id);
 
                         try
                         {
