@@ -258,7 +258,7 @@ namespace MIROLIX.Core.DataAccess
         /// </summary>
         public CoreUsersData SelectOneEntity(string id)
         {
-            CoreUsersData collection = null;
+            CoreUsersData userData = null;
 
             try
             {
@@ -278,7 +278,7 @@ namespace MIROLIX.Core.DataAccess
                         // InvalidOperationException. The catch records that exception in Result
                         // and the method returns null.
                         if (result != null)
-                            collection = result.First();
+                            userData = result.First();
                         // Drops the reference to the sequence so the accessor is not enumerated
                         // again.
                         result = null;
@@ -301,7 +301,7 @@ namespace MIROLIX.Core.DataAccess
                 return null;
             }
 
-            return collection;
+            return userData;
         }
 
         /// <summary>
@@ -881,7 +881,7 @@ namespace MIROLIX.Core.DataAccess
         /// </summary>
         public string update_UserAccount(string UserName, string Name, string Password, string Mail, string Observation, string Phone)
         {
-            string collection = null;
+            string id = null;
             using (DbConnection cn = wdba.Database.CreateConnection())
             {
                 try
@@ -896,7 +896,7 @@ namespace MIROLIX.Core.DataAccess
                     wdba.Database.ExecuteNonQuery(cmd);                    
                     // Read only after ExecuteNonQuery succeeds. If the procedure leaves Id as
                     // DBNull, this gives an empty string.
-                    collection = wdba.Database.GetParameterValue(cmd, "Id").ToString();                                        
+                    id = wdba.Database.GetParameterValue(cmd, "Id").ToString();                                        
 
                     // final
                     Result = new FluxResult(className);
@@ -904,16 +904,16 @@ namespace MIROLIX.Core.DataAccess
                 catch (Exception ex)
                 {
                     Result = new FluxResult(className, ex);
-                    // collection is still null here, because the assignment above runs after the
+                    // id is still null here, because the assignment above runs after the
                     // procedure call.
-                    return collection;
+                    return id;
                 }
                 finally
                 { }
                 // end finally
             }
 
-            return collection;
+            return id;
         }
 
         /// <summary>
@@ -922,7 +922,7 @@ namespace MIROLIX.Core.DataAccess
         /// </summary>
         public string passwordRecovery(string Mail, string Pass)
         {
-            string collection = null;
+            string id = null;
             using (DbConnection cn = wdba.Database.CreateConnection())
             {
                 try
@@ -934,7 +934,7 @@ namespace MIROLIX.Core.DataAccess
                     // read back after execution.
                     DbCommand cmd = wdba.Database.GetStoredProcCommand(spPasswordRecovery, Mail, Pass, System.DBNull.Value);
                     wdba.Database.ExecuteNonQuery(cmd);
-                    collection = wdba.Database.GetParameterValue(cmd, "Id").ToString();
+                    id = wdba.Database.GetParameterValue(cmd, "Id").ToString();
 
                     // final
                     Result = new FluxResult(className);
@@ -942,14 +942,14 @@ namespace MIROLIX.Core.DataAccess
                 catch (Exception ex)
                 {
                     Result = new FluxResult(className, ex);
-                    return collection;
+                    return id;
                 }
                 finally
                 { }
                 // end finally
             }
 
-            return collection;
+            return id;
         }
 
         /// <summary>
@@ -958,7 +958,7 @@ namespace MIROLIX.Core.DataAccess
         /// </summary>
         public string Insert_UserAccount2(string UserName, string Name, string code, string Password, string Mail, string Observation, string Phone)
         {
-            string collection = null;
+            string id = null;
             using (DbConnection cn = wdba.Database.CreateConnection())
             {
                 try
@@ -968,7 +968,7 @@ namespace MIROLIX.Core.DataAccess
 
                     DbCommand cmd = wdba.Database.GetStoredProcCommand(spInsert_User2, System.DBNull.Value, Mail, 0, Password, System.DBNull.Value, Phone, 0, 0, System.DBNull.Value, 1, 0, UserName, Name, Observation, System.DBNull.Value, code);
                     wdba.Database.ExecuteNonQuery(cmd);
-                    collection = wdba.Database.GetParameterValue(cmd, "Id").ToString();
+                    id = wdba.Database.GetParameterValue(cmd, "Id").ToString();
 
                     // final
                     Result = new FluxResult(className);
@@ -976,14 +976,14 @@ namespace MIROLIX.Core.DataAccess
                 catch (Exception ex)
                 {
                     Result = new FluxResult(className, ex);
-                    return collection;
+                    return id;
                 }
                 finally
                 { }
                 // end finally
             }
 
-            return collection;
+            return id;
         }
 
         /// <summary>
@@ -2017,7 +2017,7 @@ namespace MIROLIX.Core.DataAccess
         /// </summary>
         public string InsertLog(string UserlogTypeName, string keyWords, string Description, string paramsLog, string url, DateTime accessDate, string areaName, string controllerName, string actionName, string idUser, string userName, string logHash)
         {
-            string collection = null;
+            string id = null;
             using (DbConnection cn = wdba.Database.CreateConnection())
             {
                 try
@@ -2037,7 +2037,7 @@ namespace MIROLIX.Core.DataAccess
                     try
                     {
                         wdba.Database.ExecuteNonQuery(cmd);
-                        collection = wdba.Database.GetParameterValue(cmd, "Id").ToString();
+                        id = wdba.Database.GetParameterValue(cmd, "Id").ToString();
 
                         Result = new FluxResult(className);
                     }
@@ -2057,7 +2057,7 @@ namespace MIROLIX.Core.DataAccess
                 // end finally
             }
 
-            return collection;
+            return id;
         }
 
         /// <summary>
