@@ -281,7 +281,7 @@ namespace MIROLIX.Core.DataAccess
         /// </summary>
         public string InsertOne(string Permission)
         {
-            string rc = null;
+            string id = null;
             using (DbConnection connection = wdba.Database.CreateConnection())
             {
                 try
@@ -290,26 +290,26 @@ namespace MIROLIX.Core.DataAccess
                     // The positional values follow the procedure's parameter order. DBNull fills
                     // the first slot, the Id, which the procedure is expected to return as an
                     // output.
-                    DbCommand cm = wdba.Database.GetStoredProcCommand(spInsertOne, DBNull.Value, Permission);
-                    wdba.Database.ExecuteNonQuery(cm);
+                    DbCommand dbCommand = wdba.Database.GetStoredProcCommand(spInsertOne, DBNull.Value, Permission);
+                    wdba.Database.ExecuteNonQuery(dbCommand);
                     // If the procedure leaves Id as DBNull, ToString gives an empty string, not
-                    // null. Only an exception leaves rc null.
-                    rc = wdba.Database.GetParameterValue(cm, "Id").ToString();
+                    // null. Only an exception leaves id null.
+                    id = wdba.Database.GetParameterValue(dbCommand, "Id").ToString();
                     Result = new FluxResult(className);
                 }
                 catch (Exception ex)
                 {
                     Result = new FluxResult(className, ex);
-                    // On failure rc still holds null, because it is assigned only after both the
+                    // On failure id still holds null, because it is assigned only after both the
                     // call and the read succeed.
-                    return rc;
+                    return id;
                 }
                 finally
                 {
                 }
 
             }
-            return rc;
+            return id;
         }
 
         /// <summary>

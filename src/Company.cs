@@ -167,7 +167,7 @@ namespace MIROLIX.Core.DataAccess
         public CoreCompany SelectOne(string id)
         {
             
-            CoreCompany CoreCompany = null;
+            CoreCompany company = null;
 
             try
             {
@@ -179,14 +179,14 @@ namespace MIROLIX.Core.DataAccess
 
                         // ExecuteSprocAccessor yields results lazily, so the query runs inside
                         // First. A database error therefore surfaces there and is caught here.
-                        IEnumerable<CoreCompany> rc =
+                        IEnumerable<CoreCompany> result =
                             wdba.Database.ExecuteSprocAccessor(spSelectOne, rowMapper, id);
                         // The accessor doesn't return null, so the real empty case is First
                         // throwing on no rows. That turns a missing id into a failure Result and a
                         // null return.
-                        if (rc != null)
-                            CoreCompany = rc.First();
-                        rc = null;
+                        if (result != null)
+                            company = result.First();
+                        result = null;
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -201,12 +201,12 @@ namespace MIROLIX.Core.DataAccess
             }
             catch (Exception ex)
             {
-                // The outer catch falls through to return CoreCompany, which is still null at this
+                // The outer catch falls through to return company, which is still null at this
                 // point. The outcome matches the other failure paths.
                 Result = new FluxResult(className, ex);
             }
 
-            return CoreCompany;
+            return company;
         }
 
         /// <summary>

@@ -153,7 +153,7 @@ namespace MIROLIX.Core.DataAccess
         /// </summary>
         public CoreDistrict SelectOne(string id)
         {
-            CoreDistrict Object = null;
+            CoreDistrict district = null;
             try
             {
                 using (DbConnection connection = wdba.Database.CreateConnection())
@@ -165,7 +165,7 @@ namespace MIROLIX.Core.DataAccess
                         // First throws on an empty sequence, so an unknown id lands in the catch
                         // below and returns null with an error Result instead of null with
                         // success.
-                        if (result != null) Object = result.First();
+                        if (result != null) district = result.First();
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -181,7 +181,7 @@ namespace MIROLIX.Core.DataAccess
                 return null;
             }
 
-            return Object;
+            return district;
         }
 
         /// <summary>

@@ -91,7 +91,7 @@ namespace MIROLIX.Core.DataAccess
         /// </summary>
         public CoreEntity SelectOne(string id)
         {
-            CoreEntity Object = null;
+            CoreEntity entity = null;
             try
             {
                 using (DbConnection connection = wdba.Database.CreateConnection())
@@ -100,7 +100,7 @@ namespace MIROLIX.Core.DataAccess
                     {
                         connection.Open();
                         var result = wdba.Database.ExecuteSprocAccessor<CoreEntity>(spSelectOne, rowMapper, id);
-                        if (result != null) Object = result.First();
+                        if (result != null) entity = result.First();
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
@@ -113,11 +113,11 @@ namespace MIROLIX.Core.DataAccess
             catch (Exception ex)
             {
                 // This catch records the error but does not return, so execution falls through and
-                // returns Object, still null unless the lookup had succeeded.
+                // returns entity, still null unless the lookup had succeeded.
                 Result = new FluxResult(className, ex);
             }
 
-            return Object;
+            return entity;
         }
 
         /// <summary>

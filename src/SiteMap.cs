@@ -346,10 +346,10 @@ namespace MIROLIX.Core.DataAccess
                         conn.Open();
                         // Runs spSelectOne through the property mapper built in the constructor.
                         // Every column is mapped to the CoreSiteMapNode property of the same name.
-                        var _result = this.wdba.Database.ExecuteSprocAccessor<CoreSiteMapNode>(spSelectOne, rowMapper ,id);
-                        if (_result != null)
-                            data = _result.First<CoreSiteMapNode>();
-                        _result = null;
+                        var result = this.wdba.Database.ExecuteSprocAccessor<CoreSiteMapNode>(spSelectOne, rowMapper ,id);
+                        if (result != null)
+                            data = result.First<CoreSiteMapNode>();
+                        result = null;
                         Result = new FluxResult(className);
                     }
                     catch (Exception ex)
