@@ -203,7 +203,7 @@ namespace MIROLIX.Core.DataAccess
                             , entity.PhoneNumber ?? (object)DBNull.Value
                             , entity.CommercialBusiness
                             , entity.Address
-                            , entity.SecondAddress == null ? (object)DBNull.Value : (object)entity.SecondAddress
+                            , entity.SecondAddress == null ? DBNull.Value : (object)entity.SecondAddress
                             , entity.PostalCode ?? (object)DBNull.Value
                             , entity.IdCoreCountry ?? (object)DBNull.Value
                             , entity.IdCoreRegion ?? (object)DBNull.Value
@@ -315,7 +315,7 @@ namespace MIROLIX.Core.DataAccess
                                 , entity.PhoneNumber ?? (object)DBNull.Value
                                 , entity.CommercialBusiness
                                 , entity.Address
-                                , entity.SecondAddress == null ? (object)DBNull.Value : (object)entity.SecondAddress
+                                , entity.SecondAddress == null ? DBNull.Value : (object)entity.SecondAddress
                                 , entity.PostalCode ?? (object)DBNull.Value
                                 , entity.IdCoreCountry ?? (object)DBNull.Value
                                 , entity.IdCoreRegion ?? (object)DBNull.Value
