@@ -185,7 +185,7 @@ namespace MIROLIX.Core.DataAccess
         }
 
         /// <summary>
-        /// Metodo Para Llenar Select2k de todas las Comunas que tiene la Region.        
+        /// Metodo Para Llenar Select2 de todas las Comunas que tiene la Region.        
         /// </summary>
         public DataTable SelectByRegion(string idRegion)
         {
@@ -237,7 +237,7 @@ namespace MIROLIX.Core.DataAccess
         }
 
         /// <summary>
-        /// Metodo Para Llenar Select2k de todas las Comunas que tiene la Provincia.        
+        /// Metodo Para Llenar Select2 de todas las Comunas que tiene la Provincia.        
         /// </summary>
         public DataTable SelectByProvincia(string idProvincia)
         {
